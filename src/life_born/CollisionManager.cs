@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Audio;
-using Game;
 using Game.Framework;
-using Sony.bralato.Util;
 using Sce.PlayStation.Core.Input;
-using Game.Scene;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 
@@ -192,7 +189,7 @@ namespace life_born
         }
         private void checkSuicideChara(Camera2D camera)
         {
-            ITouch input = TouchFactory.Touch;
+            ITouch input = TouchFactory.get_touch();
             //タッチ解析
             if (input.getTouchGesture().getSingleTap() > 0)
             {

@@ -4,7 +4,6 @@
  * with it. Fields without the attribute, such as BlurChangeFlag and DebCharaSpawnFlag, are plain
  * statics outside the tagged set.
  */
-using Prj.GFX;
 using life_born;
 using Prj.Utility;
 using System;

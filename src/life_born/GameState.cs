@@ -18,7 +18,14 @@ namespace life_born
 		PLAY,
 		RESULT,
 		GAME_OVER,
-		FIELD_EDIT
+		FIELD_EDIT,
+		NONE,
+		BOOT,
+		MAIN_MENU,
+		WAIT_SCREEN,
+		DEMO_PLAY,
+		OPTIONS,
+		CREDITS
 	}
 
 	// ゲームの状態クラス

@@ -243,7 +243,6 @@ namespace life_born
 
 // デバッグ線がらみの機能を切ったので、開放しておく
 		public Game.Framework.LineBuffer	m_lineBuffer = null;
-		public DebugWindow	m_debugWindow = null;
 
 		private InputSetting m_inputSetting = null;
 		public ErrorDispState m_errorState = null;
@@ -256,6 +255,7 @@ namespace life_born
 		public override void Initialize()
 		{
 			base.Initialize(Defs.FRAME_WIDTH, Defs.FRAME_HEIGHT);
+			DebugInit();
 			Game.Framework.TextureManager.Initialize();
 
 			m_errorState = new ErrorDispState(this);
@@ -415,6 +415,7 @@ namespace life_born
 			// The error overlay is drawn after the states.
 			m_errorState.Draw();
 			graphics.Disable(EnableMode.CullFace);
+			DebugRender();
 			base.Render();
 		}
 

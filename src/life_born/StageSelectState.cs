@@ -35,7 +35,7 @@ namespace life_born {
 		}
 
 		private void setPlayStage(bool is_edit = false) {
-			Framework.m_gameSequence.SetStage(this.m_menu.SelectedLevel, is_edit ? GameSequence.PlayMode.EDIT : GameSequence.PlayMode.PLAY);
+			Framework.m_gameSequence.SetStage(this.m_menu.SelectedLevel, is_edit ? GameSequence.PlayMode.EDIT : GameSequence.PlayMode.NORMAL);
 		}
 
 		public override void OnEnter(GameStateType prevState) {
@@ -85,7 +85,7 @@ namespace life_born {
 
 		public override void Update(float delta) {
 			GamePadData padData = InputManager.Instance.padData;
-			Touch touch = TouchFactory.get_touch();
+			ITouch touch = TouchFactory.get_touch();
 
 			this.m_menu.Update(delta);
 			if (this.m_menu.IsSelected) {

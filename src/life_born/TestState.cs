@@ -82,7 +82,7 @@ namespace life_born {
 			Framework.debugString.WriteLine( "!!! TEST !!!" );
 
 			if( m_test != null ) {
-				m_test.draw( life_born.Framework.m_lineBuffer );
+				m_test.draw( Framework.m_lineBuffer );
 			}
 		}
 	}

@@ -28,7 +28,7 @@ namespace life_born {
         }
 
         public override void OnEnter(GameStateType prevState) {
-            m_spriteBatch = new SpriteBatch( life_born.Framework.Graphics, 32 );
+            m_spriteBatch = new SpriteBatch( Framework.Graphics, 32 );
             m_waitScreenSpr = new Sprite(
                 new SpriteMaterial(
                     TextureManager.GetTexture( "waitscreen" )

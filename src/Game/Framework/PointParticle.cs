@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Sce.PlayStation.Core;
+using Half = Sce.PlayStation.Core.Half;
 using Game.Framework;
 
 using Sce.PlayStation.Core.Graphics;

@@ -34,7 +34,7 @@ namespace Game.Framework
 			graphics = in_graphics;
 			if ((shaderProgram==null)) shaderProgram = CreateTrailShader();
 			
-			RectangleF rect = frameBuffer.Rectangle;
+			var rect = frameBuffer.Rectangle;
 			screenMatrix = new Matrix4(
 				2.0f / rect.Width, 0.0f                   , 0.0f, 0.0f,
             	0.0f             , -2.0f / rect.Height    , 0.0f, 0.0f,

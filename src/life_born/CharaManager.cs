@@ -372,6 +372,7 @@ namespace life_born
 					bool last = i == wn - 1;
 					workers[i].Start( action, last );
 				}
+				ThreadWorker.WaitAll( workers );
 			}
 		}
 

@@ -110,15 +110,17 @@ namespace life_born {
         }
 
         public override bool LoadEditLevel( GameStateType prevState ) {
-            bool result = false;
+            bool result = m_stageManager.LoadLevelXml( "/Documents/" + EditorState.TMP_STAGE_FNAME );
             return result;
         }
 
 
         public void EditorAction( MenuButton b, bool touch_input ) {
+            Manager.ChangeState( GameStateType.FIELD_EDIT, 0.6f );
         }
 
         public void RestartAction( MenuButton b, bool touch_input ) {
+            Manager.ChangeState( GameStateType.FIELD_EDIT_PLAY, 0.6f );
         }
     }
 }

@@ -262,6 +262,7 @@ namespace life_born
         void addObstacleWeed(Vector2 pos)
         {
             ObstacleWeedData data = new ObstacleWeedData();
+            data.Type = StageObjType.OB_WEED;
 
             // Builds a column of 6 particles, each 40 units lower in Y than the last. Radius is
             // 30/6*(6-i), so the radii run 30, 25, 20, 15, 10, 5.
@@ -502,7 +503,7 @@ namespace life_born
 
         public override bool LoadEditLevel( GameStateType prevState )
         {
-            return false;
+            return prevState == GameStateType.FIELD_EDIT_PLAY && m_stageManager.LoadLevelXml("/Documents/" + TMP_STAGE_FNAME);
         }
 
 
@@ -526,6 +527,7 @@ namespace life_born
         {
             //一時保存
             SaveStageData(TMP_STAGE_FNAME);
+            Manager.ChangeState(GameStateType.FIELD_EDIT_PLAY, 0.6f);
             playEnterSE();
         }
         public void ExitAction(MenuButton b, bool right_side)

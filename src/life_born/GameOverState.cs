@@ -1,33 +1,35 @@
 /*
- * Screen shown after a failed stage.
+ * Screen shown after a failed stage: "GAME OVER" over the stage's last frame, darkened, with
+ * RETRY and SELECT as on the result screen.
  */
+using Game.Framework;
+
 namespace life_born
 {
-	class GameOverState : GameState<GameStateType>
+	class GameOverState : ResultState
 	{
 		public GameOverState(GameFrameworkApp game)
 			: base(game)
 		{
 		}
 
-		public override void Update(float delta)
+		public override void Initialize()
 		{
 		}
 
-		public override void DrawPre()
+		protected override void DrawInfo()
 		{
-		}
-
-		public override void Draw()
-		{
+			Framework.m_spriteFont.DrawText(SpriteFont.Align.CENTER, m_spriteBatch, "GAME OVER", 480, 200, 1);
 		}
 
 		public override void OnEnter(GameStateType prevState)
 		{
-		}
+			Open(2);
+			AddButton("RETRY", () => Manager.ChangeState(GameStateType.PLAY, 0.6f));
+			AddButton("SELECT", () => Framework.ChangeStateViaWaitScreen(GameStateType.STAGE_SELECT));
+			Start();
 
-		public override void OnExit(GameStateType nextState)
-		{
+			GameFrameworkApp.Sound.PlayBgm("over");
 		}
 	}
 }

@@ -19,6 +19,7 @@ namespace life_born
 		RESULT,
 		GAME_OVER,
 		FIELD_EDIT,
+		FIELD_EDIT_PLAY,
 		NONE,
 		BOOT,
 		MAIN_MENU,

@@ -293,6 +293,8 @@ namespace life_born
 			m_stateManager.AddState(GameStateType.MAIN_MENU, new MainMenuState(this));
 			m_stateManager.AddState(GameStateType.RESULT, new ResultState(this));
 			m_stateManager.AddState(GameStateType.GAME_OVER, new GameOverState(this));
+			m_stateManager.AddState(GameStateType.FIELD_EDIT, new EditorState(this));
+			m_stateManager.AddState(GameStateType.FIELD_EDIT_PLAY, new EditorPlayState(this));
 
 			m_stateManager.AddState(GameStateType.WAIT_SCREEN, new WaitScreenState(this));
 

@@ -89,6 +89,7 @@ namespace life_born
 			set { m_stageNumber = value;}
 		}
 		public int PearlCount {get; private set;}
+		public int Aiming { get { return m_charaAimingCount; } }
 
 		// ゲームモードによって制御を分ける
 		private PlayGameMode m_playGameMode;
@@ -409,7 +410,8 @@ namespace life_born
 
 			camera.Reset();
 
-			m_stageManager.LoadLevel( m_stageNumber, m_editorMode || m_editPlay );
+			if (!LoadEditLevel(prevState))
+				m_stageManager.LoadLevel( m_stageNumber, m_editorMode || m_editPlay );
 
             PlayManager.charaManager.InitialSpawn(m_stageManager.InitialCharNum);
 			m_charaAimingCount = m_stageManager.m_stageData.Aiming;

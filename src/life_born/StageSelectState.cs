@@ -89,6 +89,11 @@ namespace life_born {
 
 			this.m_menu.Update(delta);
 			if (this.m_menu.IsSelected) {
+				if ((padData.Buttons & GamePadButtons.Select) != 0) {
+					setPlayStage(true);
+					Framework.ChangeStateViaWaitScreen(GameStateType.FIELD_EDIT);
+					return;
+				}
 				setPlayStage();
 				Framework.ChangeStateViaWaitScreen(GameStateType.PLAY);
 				return;

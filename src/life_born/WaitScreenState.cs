@@ -46,6 +46,7 @@ namespace life_born {
             case GameStateType.RESULT:
             case GameStateType.GAME_OVER:
             case GameStateType.DEMO_PLAY:
+            case GameStateType.FIELD_EDIT:
                 ReleaseLoadingMenu();
                 StartLoadingGame();
                 break;

@@ -68,9 +68,11 @@ namespace Sce.PlayStation.Core.Audio
 			Set(BgmStatus.Playing, "play");
 		}
 
+		/// A stop is heard (and written) only while the music plays or is paused.
 		public void Stop()
 		{
-			Set(BgmStatus.Stopped, "stop");
+			if (Status != BgmStatus.Stopped)
+				Set(BgmStatus.Stopped, "stop");
 		}
 
 		public void Pause()

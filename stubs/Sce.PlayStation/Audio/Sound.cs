@@ -101,10 +101,12 @@ namespace Sce.PlayStation.Core.Audio
 			AudioLog.Write("se play", m_sound.m_path);
 		}
 
+		/// A stop is heard (and written) only while the sound plays.
 		public void Stop()
 		{
+			if (Status == SoundStatus.Playing)
+				AudioLog.Write("se stop", m_sound.m_path);
 			m_playing = false;
-			AudioLog.Write("se stop", m_sound.m_path);
 		}
 
 		public void Dispose()

@@ -25,7 +25,7 @@ namespace life_born
 		public override void OnEnter(GameStateType prevState)
 		{
 			Open(2);
-			AddButton("RETRY", () => Manager.ChangeState(GameStateType.PLAY, 0.6f));
+			AddButton("RETRY", () => Manager.ChangeState(prevState, 0.6f));
 			AddButton("SELECT", () => Framework.ChangeStateViaWaitScreen(GameStateType.STAGE_SELECT));
 			Start();
 

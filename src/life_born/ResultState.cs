@@ -91,7 +91,7 @@ namespace life_born
 
 		public override void OnEnter(GameStateType prevState)
 		{
-			var play = Manager.GetState(GameStateType.PLAY) as PlayState;
+			var play = Manager.GetState(prevState) as PlayState;
 			int percentage = (int)(play.Score * 100.0f);
 			m_texts = new string[] {
 				"STAGE " + (play.StageNumber + 1) + " CLEAR",
@@ -114,7 +114,7 @@ namespace life_born
 					Manager.ChangeState(GameStateType.PLAY, 0.6f);
 				});
 			}
-			AddButton("RETRY", () => Manager.ChangeState(GameStateType.PLAY, 0.6f));
+			AddButton("RETRY", () => Manager.ChangeState(prevState, 0.6f));
 			AddButton("SELECT", () => Framework.ChangeStateViaWaitScreen(GameStateType.STAGE_SELECT));
 			Start();
 

@@ -24,9 +24,9 @@ namespace Game.Tests
 		static GameHost Editor()
 		{
 			GameDataFile.ErrorFlag = false;
+			var host = new GameHost();
 			File.Delete(Saved);
 			File.Delete(Tmp);
-			var host = new GameHost();
 			Assert.True(host.RunUntilState(GameStateType.MAIN_MENU), host.Output.ToString());
 			host.Frames(30);
 			host.RunInput("press Enter", "wait 30");
@@ -114,6 +114,28 @@ namespace Game.Tests
 				host.RunInput(Top, "wait 40");
 				Assert.Equal(GameStateType.FIELD_EDIT, host.State);
 				AssertEdited(Stage(host));
+			}
+		}
+
+		[Fact]
+		public void PlayTestReachingTheGoalShowsItsOwnResultAndRetryPlaysItAgain()
+		{
+			using (var host = Editor())
+			{
+				// GOAL moved from 1600 to 300, then PLAY and steered straight on.
+				host.RunInput("tap 900 440", "wait 5", "hold 1300 Left", "wait 5", Top, "wait 40");
+				Assert.Equal(300, Stage(host).Goal);
+				host.Input("tilt 0.5 0 900");
+				Assert.True(host.RunUntilState(GameStateType.RESULT), host.Output.ToString());
+				object play = host.App.StateManager.GetState(GameStateType.FIELD_EDIT_PLAY);
+				int survivors = (int)play.GetType().GetProperty("CharaCount").GetValue(play);
+				Assert.True(survivors > 0);
+				var texts = (string[])Field(host.App.StateManager.CurrentGameState, "m_texts");
+				Assert.Equal(survivors + " / 50", texts[1]);
+				// RETRY, the second button.
+				host.RunInput("press Right", "wait 5", "press Enter", "wait 40");
+				Assert.Equal(GameStateType.FIELD_EDIT_PLAY, host.State);
+				Assert.Equal(300, Stage(host).Goal);
 			}
 		}
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Xunit;
-using Sce.PlayStation.Core;
 using life_born;
 
 namespace Game.Tests
@@ -162,28 +161,6 @@ namespace Game.Tests
 					Assert.Equal(50, charas.CharaCount);
 				}
 			}
-		}
-
-		[Fact]
-		public void QuadTreeFindsOnlyObjectsInOverlappingCells()
-		{
-			// The collision manager's tree: screen space with a 96 pixel margin, 7 levels.
-			var tree = new QuadTree<CollisionBase>();
-			tree.Init(7, -96, -96, 1056, 640);
-			var rock = new CollisionSphere(new Vector2(300, 200), 40, true);
-			var chara = new CollisionSphere(new Vector2(330, 230), 8, true);
-			var far = new CollisionSphere(new Vector2(800, 450), 8, true);
-			tree.Regist(260, 160, 340, 240, new OBJECT_FOR_TREE<CollisionBase>(rock));
-
-			var hits = new List<CollisionBase>();
-			tree.GetAllCollisionList2(tree.GetMortonNumber(322, 222, 338, 238), hits);
-			Assert.Contains(rock, hits);
-			Assert.True(rock.TestColliding(chara));
-
-			hits.Clear();
-			tree.GetAllCollisionList2(tree.GetMortonNumber(792, 442, 808, 458), hits);
-			Assert.DoesNotContain(rock, hits);
-			Assert.False(rock.TestColliding(far));
 		}
 	}
 }

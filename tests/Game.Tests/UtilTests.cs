@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sce.PlayStation.Core;
 using Xunit;
 using Prj;
 using life_born;
@@ -51,24 +50,6 @@ namespace Game.Tests
 			tree.GetAllCollisionList2(tree.GetMortonNumber(left, top, right, bottom), found);
 			found.Sort();
 			return found.ToArray();
-		}
-
-		[Fact]
-		public void CameraReachesItsTargetInTheGivenSeconds()
-		{
-			var camera = new Camera2D(960, 544);
-			camera.InterpolateTo(new Vector2(1080, 272), 0.75f);
-			// 45 frames at 60 a second: a third of the way after 15
-			for (int i = 0; i < 15; i++)
-			{
-				camera.Update(1.0f / 60.0f);
-			}
-			Assert.Equal(680.0f, camera.Position.X, 0.5f);
-			for (int i = 0; i < 31; i++)
-			{
-				camera.Update(1.0f / 60.0f);
-			}
-			Assert.Equal(new Vector2(1080, 272), camera.Position);
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace Prj
 			{
 				throw new FileNotFoundException("File not found.", embeddedFileName);
 			}
-			Stream st = asm.GetManifestResourceStream(embeddedFileName);
+			using Stream st = asm.GetManifestResourceStream(embeddedFileName);
 			byte[] buffer = new byte[st.Length];
 			st.Read(buffer, 0, buffer.Length);
 			return buffer;

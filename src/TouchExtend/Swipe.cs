@@ -63,6 +63,7 @@ namespace TouchExtend {
 								}else{
 									this.moveSpd = deltaPos / this.pastTime.past();
 								}
+								this.pastTime.start();
 							}
 							break;
 						case TouchStatus.Up:{
@@ -104,7 +105,9 @@ namespace TouchExtend {
 				}
 			}
 			this.outletDir		= this.moveSpd;
-			this.outletDir.Normalize();
+			if( this.moveSpd.LengthSquared() > 0.0f ){
+				this.outletDir = this.outletDir.Normalize();
+			}
 			this.outletSpeed	= this.moveSpd.Length();
 		}
 	}

@@ -91,6 +91,10 @@ namespace life_born
 				frameBuffer.Dispose();
 				frameBuffer = null;
 			}
+			if (vertexBuffer != null) {
+				vertexBuffer.Dispose();
+				vertexBuffer = null;
+			}
 
 			graphics = null;
 		}

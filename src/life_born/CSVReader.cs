@@ -32,7 +32,7 @@ namespace life_born
 			// Loading replaces earlier data rather than appending to it.
 			m_data.Clear();
 			
-			StreamReader sr = new StreamReader(fileName);
+			using StreamReader sr = new StreamReader(fileName);
 			int l=0;
 			string strLine = "";
 			

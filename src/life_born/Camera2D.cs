@@ -182,7 +182,7 @@ namespace life_born
 			m_startPosition = m_position;
 			m_targetPosition = target;
 
-			m_addAmount = duration / 60.0f;
+			m_addAmount = 1.0f / (duration * 60.0f);
 			m_interpolation = 0.0f;
 		}
 		

@@ -558,7 +558,7 @@ namespace life_born
 				}
 			}
 
-			return Vector2.Zero;
+			return sum;
 		}
 
 		/// <summary>

@@ -114,6 +114,11 @@ namespace life_born
 				frameBuffer = null;
 			}
 			
+			if (vertexBuffer != null) {
+				vertexBuffer.Dispose();
+				vertexBuffer = null;
+			}
+			
 			graphics = null;
 		}
 		

@@ -218,6 +218,7 @@ namespace life_born {
                 File.Move( tmpfname, filename );
             }
             catch ( Exception ) {
+                data_save.dstr = null;
                 err = true;
             }
             return err;

@@ -129,7 +129,10 @@ namespace life_born
         public void MovePosition(int x)
         {
             this.Position.X = x;
-            Bound = new AABB1(Position.X, Position.X);
+            m_goalSpr.Position.X = x;
+            m_shoreSpr.Position.X = x;
+            float rad = m_goalSpr.Width / 2;
+            Bound = new AABB1(Position.X - rad, Position.X + rad);
             
 
         }

@@ -19,14 +19,14 @@ namespace life_born
 			case GamePadButtonMeaning.CircleIsEnter:
 				SelectButton = GamePadButtons.Circle;
 				CancelButton = GamePadButtons.Cross;
-				SelectButtonStr = "menu/cross.png";
+				SelectButtonStr = "menu/circle.png";
 				CancelButtonStr = "menu/cross.png";
 				break;
 			case GamePadButtonMeaning.CrossIsEnter:
 				SelectButton = GamePadButtons.Cross;
 				CancelButton = GamePadButtons.Circle;
 				SelectButtonStr = "menu/cross.png";
-				CancelButtonStr = "menu/cross.png";
+				CancelButtonStr = "menu/circle.png";
 				break;
 			}
 		}

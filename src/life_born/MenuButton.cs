@@ -74,6 +74,8 @@ namespace life_born
 		public MenuButton(SpriteB in_spr, int id, Vector3 pos):base(pos)
 		{
 			m_sprite = in_spr;
+			m_normalSprite = in_spr;
+			m_selectingSprite = in_spr;
 			m_fspr = null;
 			m_sprFont = null;
 			m_bgSprite = null;

@@ -90,9 +90,13 @@ namespace life_born
 			
 			if(m_child != null) {
 				if(parent == null) {
-					// Only the root builds a matrix from its own position and angle, and its
-					// children place their local offsets with it.
+					// The root builds a matrix from its own position and angle, and its children
+					// place their local offsets with it.
 					m_matrix = Matrix4.Translation(Position) * Matrix4.RotationZ(LocalRotation);
+				} else {
+					// A child with children of its own chains its offset and angle onto the
+					// parent's matrix, so grandchildren follow and turn with the whole tree.
+					m_matrix = parent.m_matrix * Matrix4.Translation(LocalPosition) * Matrix4.RotationZ(LocalRotation);
 				}
 
 				for(int i = 0; i < m_child.Count; i++) {

@@ -525,6 +525,16 @@ namespace life_born
 			
 			m_pauseButton = null;
 			
+			if(m_charaSprite != null) {
+				m_charaSprite.Dispose();
+				m_charaSprite = null;
+			}
+			
+			if(m_obstacleSprite != null) {
+				m_obstacleSprite.Dispose();
+				m_obstacleSprite = null;
+			}
+			
 			if(m_spriteBatch != null) {
 				m_spriteBatch.Dispose();
 				m_spriteBatch = null;

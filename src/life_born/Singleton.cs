@@ -17,7 +17,9 @@ namespace life_born
 
 		~Singleton()
 		{
-			m_instance = default(T);
+			if (m_instance == (object)this as T) {
+				m_instance = default(T);
+			}
 		}
 
 		public static T Instance

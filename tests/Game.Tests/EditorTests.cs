@@ -80,6 +80,11 @@ namespace Game.Tests
 				lines.Clear();
 				host.App.StateManager.CurrentGameState.GetType().GetMethod("DrawEdit2D").Invoke(host.App.StateManager.CurrentGameState, new object[] { host.App.Camera });
 				Assert.Equal(43, Field(lines, "m_lineCount"));
+				// Halfway through a swipe to the left, the gesture's direction is (-1, 0).
+				host.Input("swipe 600 300 300 300 10");
+				host.Frames(5);
+				ITouchGesture gesture = TouchFactory.get_touch().getTouchGesture();
+				Assert.Equal(new Sce.PlayStation.Core.Vector2(-1, 0), gesture.GetType().GetMethod("getSwipeDir").Invoke(gesture, null));
 			}
 		}
 
@@ -92,6 +97,12 @@ namespace Game.Tests
 				host.RunInput(Second, "wait 5");
 				Assert.Equal(GameStateType.FIELD_EDIT, host.State);
 				AssertEdited(StageDataFile.Load(Saved));
+				// The moved goal is drawn and bounded at 1630 too.
+				GoalObject goal = ((StageManager)Field(host.App.StateManager.CurrentGameState, "m_stageManager")).m_goal;
+				var sprite = (Game.Framework.SimpleSprite)Field(goal, "m_goalSpr");
+				Assert.Equal(1630f, sprite.Position.X);
+				Assert.Equal(1630f, ((Game.Framework.SimpleSprite)Field(goal, "m_shoreSpr")).Position.X);
+				Assert.Equal(1630f - sprite.Width / 2, goal.Bound.min);
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
+using Sce.PlayStation.Core.Input;
 using Xunit;
+using Game.Framework;
 using life_born;
 
 namespace Game.Tests
@@ -64,6 +66,8 @@ namespace Game.Tests
 				Assert.Contains("[audio] bgm play content/bgm/game.mp3", output);
 				Assert.Contains("[audio] bgm play content/bgm/result.mp3", output);
 				Assert.Contains("[audio] se play content/se/result.wav", output);
+				Assert.Null(Play(host, "m_charaSprite"));
+				Assert.Null(Play(host, "m_obstacleSprite"));
 				// The file on disk holds the score, and stage 2 open.
 				Assert.True(GameDataFile.Load());
 				Assert.Equal((uint)survivors, GameDataFile.Data.StageScores[0].score);
@@ -108,6 +112,18 @@ namespace Game.Tests
 				host.RunInput("tap 320 190", "wait 30");
 				Assert.Equal(GameStateType.STAGE_SELECT, host.State);
 				Assert.Contains("[audio] se play content/se/cancel.wav", host.Output.ToString());
+				// A held arrow repeats after 0.5 s, then every 0.1 s (each frame is 1/29.97 s).
+				host.Input("hold 40 Right");
+				var repeats = new List<int>();
+				for (int i = 0; i < 40; i++)
+				{
+					host.Frames(1);
+					if (InputManager.Instance.IsRepeat(GamePadButtons.Right))
+					{
+						repeats.Add(i);
+					}
+				}
+				Assert.Equal(new[] { 0, 14, 17, 20, 23, 26, 29, 32, 35, 38 }, repeats);
 				host.RunInput("press Back", "wait 30");
 				Assert.Equal(GameStateType.MAIN_MENU, host.State);
 			}

@@ -264,6 +264,19 @@ namespace Game.Tests
 				Assert.Equal(expected.X, child.Position.X, 2);
 				Assert.Equal(expected.Y, child.Position.Y, 2);
 				Assert.False(pivot.m_sphere.Enable);
+
+				// A turning pivot on a turning pivot: the rock on the inner one follows both turns.
+				var rock = new ObstacleData { Type = StageObjType.OB_IWA_0, localPositionX = 50 };
+				var inner = new ObstacleData { Type = StageObjType.OB_PIVOT, RotationFlag = true, RotationSpeed = 1, localPositionX = 100,
+					Children = new List<ObstacleData> { rock } };
+				var outer = new ObstacleData { Type = StageObjType.OB_PIVOT, PositionX = 400, PositionY = 200, RotationFlag = true, RotationSpeed = 1,
+					Children = new List<ObstacleData> { inner } };
+				ObstacleBase root = new ObstacleManager().SpawnBase(outer, null, true);
+				root.Update(0.5f);
+				root.Update(0.5f);
+				Vector3 at = root.m_child[0].m_child[0].Position;
+				Assert.Equal(400 + 100 * MathF.Cos(1) + 50 * MathF.Cos(2), at.X, 2);
+				Assert.Equal(200 + 100 * MathF.Sin(1) + 50 * MathF.Sin(2), at.Y, 2);
 			}
 		}
 

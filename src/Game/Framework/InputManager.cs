@@ -188,7 +188,7 @@ namespace Game.Framework
 			{
 				float speed = m_repeatSpeed * (float)System.Math.Pow(m_repeatAccelerationScale, m_repeatAccelerationOrder);
 				
-				m_repeatTimer = (float)System.Math.IEEERemainder(m_repeatTimer + speed, speed);
+				m_repeatTimer = m_repeatTimer % speed + speed;
 				m_repeatButtons	= (GamePadButtons)m_repeatStatus;
 			}
 		}

@@ -133,7 +133,7 @@ namespace Game.Framework {
 			m_soundPlayers.Remove(key);
 			
 			// 再生リクエストに入っていれば削除
-			if (m_requestTime.ContainsKey(key)) {
+			if (m_requestSE.ContainsKey(key)) {
 				m_requestSE.Remove(key);
 			}
 		}

@@ -20,14 +20,12 @@ namespace life_born
 	internal class Water2D : IDisposable
 	{
 		/// <summary>
-		/// Size of the outer buffer set; m_waterBuff is built with the literal 2, so both must
-		/// change together.
+		/// Size of the outer buffer set.
 		/// </summary>
 		private const int MOVE_BUFF_NUM = 2;
 
 		/// <summary>
-		/// Number of caustic frames; the constructor loop and the modulo in Update use the literal
-		/// 32, so keep them in step.
+		/// Number of caustic frames.
 		/// </summary>
 		public const int BG_TEX_NUM = 32;
 
@@ -47,7 +45,7 @@ namespace life_born
 		/// Indexed as [move set][ping-pong slot]: m_bufMove picks the set the camera scroll copied
 		/// into last, and m_bufIn/m_bufOut pick the current and older simulation state inside it.
 		/// </summary>
-		private SimpleFrameBuffer[][] m_waterBuff = new SimpleFrameBuffer[2][];
+		private SimpleFrameBuffer[][] m_waterBuff = new SimpleFrameBuffer[MOVE_BUFF_NUM][];
 
 		private ShaderProgram m_shader = null;
 
@@ -100,10 +98,10 @@ namespace life_born
 			// Note that in_scale is not read; the buffers are always treated as a third of screen
 			// size here.
 			m_scale = 3f;
-			TexelSize = new Vector2(1f / (float)width, 1f / (float)height);
+			TexelSize = new Vector2(1f / width, 1f / height);
 			// The buffer centre expressed in screen pixels; Update uses it to place disturbances
 			// relative to the camera.
-			ScreenCenter = new Vector3((float)width * m_scale / 2f, (float)height * m_scale / 2f, 0f);
+			ScreenCenter = new Vector3(width * m_scale / 2f, height * m_scale / 2f, 0f);
 			m_graphics = graphics;
 			for (int i = 0; i < m_waterBuff.Length; i++)
 			{
@@ -116,16 +114,16 @@ namespace life_born
 			}
 			// Each sprite of a set shows the texture of the same slot in the other set, so
 			// rendering a set's sprites copies the other set into it (see waterScroll).
-			for (int k = 0; k < m_waterBuff.Length; k++)
+			for (int i = 0; i < m_waterBuff.Length; i++)
 			{
-				for (int l = 0; l < m_waterBuff[k].Length; l++)
+				for (int j = 0; j < m_waterBuff[i].Length; j++)
 				{
-					int num = (k + 1) % 2;
-					m_waterBuff[num][l].m_Spr.ChangeTexture(m_waterBuff[k][l].Texture, width, height);
-					m_waterBuff[num][l].m_Spr.Scale = Vector2.One;
+					int other = (i + 1) % MOVE_BUFF_NUM;
+					m_waterBuff[other][j].m_Spr.ChangeTexture(m_waterBuff[i][j].Texture, width, height);
+					m_waterBuff[other][j].m_Spr.Scale = Vector2.One;
 					// Flipped because render-target textures come out upside down relative to the
 					// sprite's texture coordinates.
-					m_waterBuff[num][l].m_Spr.SetTextureVFlip();
+					m_waterBuff[other][j].m_Spr.SetTextureVFlip();
 				}
 			}
 			m_bufIn = 0;
@@ -158,16 +156,16 @@ namespace life_born
 			m_waterSpr = new WaterDrawSprite(m_graphics, texture, ShaderManager.GetShader("Water"), new Vector2(width, height), m_scale);
 			m_waterSpr.ChangeTexture(texture, m_graphics.Screen.Width, m_graphics.Screen.Height);
 			m_depthColorTex = TextureManager.GetTexture("depth");
-			m_caustic_texture = new Texture2D[32];
-			for (int m = 0; m < 32; m++)
+			m_caustic_texture = new Texture2D[BG_TEX_NUM];
+			for (int i = 0; i < BG_TEX_NUM; i++)
 			{
-				string texName = string.Format("bg{0:D2}", m);
-				m_caustic_texture[m] = TextureManager.GetTexture(texName);
-				m_caustic_texture[m].SetWrap(TextureWrapMode.Repeat, TextureWrapMode.Repeat);
+				string texName = string.Format("bg{0:D2}", i);
+				m_caustic_texture[i] = TextureManager.GetTexture(texName);
+				m_caustic_texture[i].SetWrap(TextureWrapMode.Repeat, TextureWrapMode.Repeat);
 			}
-			Texture2D texture2 = m_caustic_texture[0];
-			m_causticSpr = new WaterDrawSprite(m_graphics, texture2, ShaderManager.GetShader("Caustics"), new Vector2(width, height), m_scale);
-			m_causticSpr.ChangeTexture(texture2, m_graphics.Screen.Width, m_graphics.Screen.Height);
+			Texture2D causticTexture = m_caustic_texture[0];
+			m_causticSpr = new WaterDrawSprite(m_graphics, causticTexture, ShaderManager.GetShader("Caustics"), new Vector2(width, height), m_scale);
+			m_causticSpr.ChangeTexture(causticTexture, m_graphics.Screen.Width, m_graphics.Screen.Height);
 		}
 
 		public void Dispose()
@@ -207,11 +205,9 @@ namespace life_born
 			m_drawList = null;
 			m_poolSpr.Dispose();
 			m_poolSpr = null;
-			SimpleFrameBuffer[][] waterBuff = m_waterBuff;
-			foreach (SimpleFrameBuffer[] array in waterBuff)
+			foreach (SimpleFrameBuffer[] buffers in m_waterBuff)
 			{
-				SimpleFrameBuffer[] array2 = array;
-				foreach (SimpleFrameBuffer simpleFrameBuffer in array2)
+				foreach (SimpleFrameBuffer simpleFrameBuffer in buffers)
 				{
 					simpleFrameBuffer.Dispose();
 				}
@@ -247,10 +243,10 @@ namespace life_born
 			m_camPosResetFlag = false;
 			m_timer += delta;
 			// Whole caustic frames elapsed, with the remainder carried over; e.g. delta 0.05 gives
-			// num 1 and about 0.0166 left in m_timer.
-			int num = (int)(m_timer / m_spf);
-			m_timer -= (float)num * m_spf;
-			m_index = (m_index + num) % 32;
+			// frames 1 and about 0.0166 left in m_timer.
+			int frames = (int)(m_timer / m_spf);
+			m_timer -= frames * m_spf;
+			m_index = (m_index + frames) % BG_TEX_NUM;
 			m_causticSpr.SwapTexture(m_caustic_texture[m_index]);
 
 			ITouch t = TouchFactory.get_touch();
@@ -464,7 +460,7 @@ namespace life_born
 			FrameBuffer screen = graphics.Screen;
 			// Maps pixel coordinates to clip space with y flipped: for a 960-wide screen x 0
 			// becomes -1 and x 960 becomes 1, and y 0 becomes 1 at the top.
-			screenMatrix = new Matrix4(2f / (float)screen.Rectangle.Width, 0f, 0f, 0f, 0f, -2f / (float)screen.Rectangle.Height, 0f, 0f, 0f, 0f, 1f, 0f, -1f, 1f, 0f, 1f);
+			screenMatrix = new Matrix4(2f / screen.Rectangle.Width, 0f, 0f, 0f, 0f, -2f / screen.Rectangle.Height, 0f, 0f, 0f, 0f, 1f, 0f, -1f, 1f, 0f, 1f);
 			shaderProgram = in_shader;
 			shaderProgram.SetUniformBinding(0, "u_WorldMatrix");
 			shaderProgram.SetUniformValue(0, ref screenMatrix);
@@ -517,23 +513,23 @@ namespace life_born
 		/// </summary>
 		public void SetTextureCoord(float x0, float y0, float x1, float y1)
 		{
-			float num = x0 / (float)texture.Width;
-			float num2 = y0 / (float)texture.Height;
-			float num3 = x1 / (float)texture.Width;
-			float num4 = y1 / (float)texture.Height;
-			SetTextureUV(num, num2, num3, num4);
-			float num5 = x0 / (float)Singleton<HeightFieldInst>.Instance.Width;
-			float num6 = y0 / (float)Singleton<HeightFieldInst>.Instance.Height;
-			float num7 = x1 / (float)Singleton<HeightFieldInst>.Instance.Width;
-			float num8 = y1 / (float)Singleton<HeightFieldInst>.Instance.Height;
-			vertexData[0].MapTexCoord.X = num5;
-			vertexData[0].MapTexCoord.Y = num6;
-			vertexData[1].MapTexCoord.X = num5;
-			vertexData[1].MapTexCoord.Y = num8;
-			vertexData[2].MapTexCoord.X = num7;
-			vertexData[2].MapTexCoord.Y = num6;
-			vertexData[3].MapTexCoord.X = num7;
-			vertexData[3].MapTexCoord.Y = num8;
+			float u0 = x0 / texture.Width;
+			float v0 = y0 / texture.Height;
+			float u1 = x1 / texture.Width;
+			float v1 = y1 / texture.Height;
+			SetTextureUV(u0, v0, u1, v1);
+			float mapU0 = x0 / Singleton<HeightFieldInst>.Instance.Width;
+			float mapV0 = y0 / Singleton<HeightFieldInst>.Instance.Height;
+			float mapU1 = x1 / Singleton<HeightFieldInst>.Instance.Width;
+			float mapV1 = y1 / Singleton<HeightFieldInst>.Instance.Height;
+			vertexData[0].MapTexCoord.X = mapU0;
+			vertexData[0].MapTexCoord.Y = mapV0;
+			vertexData[1].MapTexCoord.X = mapU0;
+			vertexData[1].MapTexCoord.Y = mapV1;
+			vertexData[2].MapTexCoord.X = mapU1;
+			vertexData[2].MapTexCoord.Y = mapV0;
+			vertexData[3].MapTexCoord.X = mapU1;
+			vertexData[3].MapTexCoord.Y = mapV1;
 		}
 
 		public void SetTextureUV(float u0, float v0, float u1, float v1)
@@ -588,18 +584,18 @@ namespace life_born
 			SetTextureCoord(pos.X, pos.Y, width + pos.X, height + pos.Y);
 			// The ripple buffer's size in screen pixels; e.g. 320 by 3 gives 960, so a 960-wide
 			// quad samples OfsTexCoord X from 0 to 1 around the buffer's centre.
-			Vector2 vector = m_ofsSize * m_ofsScale;
-			Vector2 vector2 = vector / 2f;
-			vertexData[0].OfsTexCoord.X = (vector2.X - Width * 0.5f) / vector.X;
+			Vector2 ofsSize = m_ofsSize * m_ofsScale;
+			Vector2 ofsCenter = ofsSize / 2f;
+			vertexData[0].OfsTexCoord.X = (ofsCenter.X - Width * 0.5f) / ofsSize.X;
 			// V runs from 1 at the top to 0 at the bottom, the reverse of TexCoord, to match the
 			// flipped render-target textures.
-			vertexData[0].OfsTexCoord.Y = (vector2.Y + Height * 0.5f) / vector.Y;
-			vertexData[1].OfsTexCoord.X = (vector2.X - Width * 0.5f) / vector.X;
-			vertexData[1].OfsTexCoord.Y = (vector2.Y - Height * 0.5f) / vector.Y;
-			vertexData[2].OfsTexCoord.X = (vector2.X + Width * 0.5f) / vector.X;
-			vertexData[2].OfsTexCoord.Y = (vector2.Y + Height * 0.5f) / vector.Y;
-			vertexData[3].OfsTexCoord.X = (vector2.X + Width * 0.5f) / vector.X;
-			vertexData[3].OfsTexCoord.Y = (vector2.Y - Height * 0.5f) / vector.Y;
+			vertexData[0].OfsTexCoord.Y = (ofsCenter.Y + Height * 0.5f) / ofsSize.Y;
+			vertexData[1].OfsTexCoord.X = (ofsCenter.X - Width * 0.5f) / ofsSize.X;
+			vertexData[1].OfsTexCoord.Y = (ofsCenter.Y - Height * 0.5f) / ofsSize.Y;
+			vertexData[2].OfsTexCoord.X = (ofsCenter.X + Width * 0.5f) / ofsSize.X;
+			vertexData[2].OfsTexCoord.Y = (ofsCenter.Y + Height * 0.5f) / ofsSize.Y;
+			vertexData[3].OfsTexCoord.X = (ofsCenter.X + Width * 0.5f) / ofsSize.X;
+			vertexData[3].OfsTexCoord.Y = (ofsCenter.Y - Height * 0.5f) / ofsSize.Y;
 			// Vertices and indices are uploaded on every call because the coordinates change with
 			// the view.
 			vertexBuffer.SetVertices(vertexData, 0, 0, 4);

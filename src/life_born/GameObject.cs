@@ -27,7 +27,7 @@ namespace life_born
 
 		protected		int			disturb_counter;	// 水面画像処理間隔カウンター
 		/// <summary>
-		/// Shared by all instances and wrapped with &amp; 7, so successive objects start their
+		/// Shared by all instances and wrapped with &amp; DISTURB_INTERVAL, so successive objects start their
 		/// counters at 0, 1, …, 7, 0 and their periodic effects land on different frames.
 		/// </summary>
 		private	static	int			disturb_base;		// 初期カウンター値作成用
@@ -39,7 +39,7 @@ namespace life_born
 			DeadRequest = false;
 			disturb_counter = disturb_base;
 			disturb_base++;
-			disturb_base &= 7;
+			disturb_base &= DISTURB_INTERVAL;
 		}
 
 		public virtual void Initialize( Vector3 pos )

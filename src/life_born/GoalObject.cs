@@ -4,6 +4,7 @@ using Sce.PlayStation.Core;
 namespace life_born
 {
     using Game.Framework;
+    using Prj;
 
     public class GoalObject : Collidable
     {
@@ -119,7 +120,7 @@ namespace life_born
             lb.Add(
             new LineB(
                 new Vector2(Position.X, 0),
-                new Vector2(Position.X, 544),
+                new Vector2(Position.X, Defs.SCREEN_HEIGHT),
                 new Rgba(0, 0, 0, 255)));
         }
 

@@ -90,12 +90,12 @@ namespace life_born
 			// Create Buttons
 			m_buttons = new List<MenuButton>();
 			
-			MenuButton tempButton;
-			tempButton = new MenuButton(
+			MenuButton startButton;
+			startButton = new MenuButton(
 					new SpriteB(m_dicTextureMenu["menu/start_btn.png"]),
 					new SpriteB(m_dicTextureMenu["menu/start_btn2.png"]),
 					(int)ButtonTypes.Start, new Vector3 (305, 275, 0), false);
-			tempButton.m_enterEventKey += delegate (MenuButton _b)
+			startButton.m_enterEventKey += delegate (MenuButton _b)
 			{
 				GameFrameworkApp.Sound.PlaySE("enter", 1.0f, 1.0f, false);
 				m_state = States.Decided;
@@ -131,7 +131,7 @@ namespace life_born
 				return true;
 			};
 			
-			m_buttons.Add(tempButton);
+			m_buttons.Add(startButton);
 			m_buttons.Add(optionButton);
 			m_buttons.Add(creditsButton);
 			
@@ -217,7 +217,7 @@ namespace life_born
 		//	input
 		protected void UpdateMain( float delta ) {
 			
-			bool _pTrg = (Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Enter) != (GamePadButtons)0;
+			bool _pTrg = (Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Enter) != 0;
 			
 			ITouch		_touch = TouchFactory.get_touch();
 
@@ -236,15 +236,15 @@ namespace life_born
 			if( _pTrg ){
 				m_buttons[ m_listPos.Index ].CallEvent();
 				return;
-			} else if( (Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Down) != (GamePadButtons)0 ){
+			} else if( (Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Down) != 0 ){
 				MoveMainCursor(true);
-			} else if( ((Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Up) != (GamePadButtons)0) ){
+			} else if( ((Game.Framework.InputManager.Instance.padData.ButtonsDown & GamePadButtons.Up) != 0) ){
 				MoveMainCursor(false);
 			}
 			
 			// デモムービーのカウント処理
 			m_demoTimer += delta;
-			if( Game.Framework.InputManager.Instance.padData.Buttons != (GamePadButtons)0
+			if( Game.Framework.InputManager.Instance.padData.Buttons != 0
 				 || _touch.getTouchCount() != 0
 				)
 			{
@@ -312,7 +312,7 @@ namespace life_born
 			GamePadData pad_data = Game.Framework.InputManager.Instance.padData;
 			ITouch		_touch = TouchFactory.get_touch();
 
-			if( 	( ((pad_data.ButtonsDown & GamePadButtons.Enter ) != (GamePadButtons)0 ))
+			if( 	( ((pad_data.ButtonsDown & GamePadButtons.Enter ) != 0 ))
 					|| _touch.getTouchGesture().getSingleTap() > 0
 				)
 			{
@@ -324,7 +324,7 @@ namespace life_born
 					m_tutorialIndex = 0;
 				}
 			}else
-			if( ((pad_data.ButtonsDown & GamePadButtons.Back ) != (GamePadButtons)0) )
+			if( ((pad_data.ButtonsDown & GamePadButtons.Back ) != 0) )
 			{
 				m_tutorialIndex -= 1;
 				

@@ -459,7 +459,7 @@ namespace life_born
 			m_chrSpr.Position.X = Center.X;
 			m_chrSpr.Position.Y = (Center.Y + 46);
 
-			m_textColor = new Rgba(255, 255, 255 , 255);
+			m_textColor = Defs.COLOR_WHITE;
 
 			//真珠用
 			m_perlSpr = new List<SpriteB>();
@@ -478,11 +478,11 @@ namespace life_born
 			// sprite keeps its colour, and taps are still handled.
 			if (IsLocked == true)
 			{
-				float num = 0.25f;
-				Rgba color_num = new Rgba(new Vector4(num, num, num, 0.65f));
-				m_normalSprite.Color = color_num;
-				m_chrSpr.Color = color_num;
-				m_textColor = color_num;
+				float gray = 0.25f;
+				Rgba lockedColor = new Rgba(new Vector4(gray, gray, gray, 0.65f));
+				m_normalSprite.Color = lockedColor;
+				m_chrSpr.Color = lockedColor;
+				m_textColor = lockedColor;
 			}
 		}
 

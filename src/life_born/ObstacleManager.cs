@@ -39,34 +39,34 @@ namespace life_born
                 string tname = "obstacle0/" + StageObjTypeExt.TextureName(d.Type) + ".png";
 
                 SpriteB spr = new SpriteB(PlayManager.dicTextureObstacle[tname]);
-                Vector3 rotate = center_flag ?  new Vector3(0,0,0) : new Vector3(spr.Width / 2, spr.Height / 2, 0);
+                Vector3 centerOffset = center_flag ?  new Vector3(0,0,0) : new Vector3(spr.Width / 2, spr.Height / 2, 0);
                  
 
                 if (d.Type == StageObjType.ITEM_STAR)
                 {
-                    w = new ItemStar(spr, pos.Xy0 + rotate, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
+                    w = new ItemStar(spr, pos.Xy0 + centerOffset, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
                 }else if (d.Type == StageObjType.ITEM_PERL)
                 {
-                    w = new ItemPerl(spr, pos.Xy0 + rotate, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
+                    w = new ItemPerl(spr, pos.Xy0 + centerOffset, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
                 }else if (StageObjTypeExt.IsItem(d.Type) >= 0)
                 {                  
-                    w = new Item(spr, pos.Xy0 + rotate, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
+                    w = new Item(spr, pos.Xy0 + centerOffset, spr.Width / 2, StageObjTypeExt.IsItem(d.Type), d);
                 }                
                 else if (d.Type == StageObjType.OB_SANGO_P)
                 {
-                    w = new Corpse(spr, pos.Xy0 + rotate, spr.Width / 2,id,d.CollisionFlag, d);
+                    w = new Corpse(spr, pos.Xy0 + centerOffset, spr.Width / 2,id,d.CollisionFlag, d);
                 }
                 else if (d.Type == StageObjType.OB_SANGO_G)
                 {
-                    w = new Bomb(spr, pos.Xy0 + rotate, spr.Width / 2, id,d.CollisionFlag, d);
+                    w = new Bomb(spr, pos.Xy0 + centerOffset, spr.Width / 2, id,d.CollisionFlag, d);
                 }
                 else if (d.Type == StageObjType.OB_PIVOT)
                 {
-                    w = new Pivot(spr, pos.Xy0 + rotate, d);
+                    w = new Pivot(spr, pos.Xy0 + centerOffset, d);
                 }else
                 {
                     float scale = StageObjTypeExt.GetScale(d.Type);
-                    w = new Obstacle(spr, pos.Xy0 + rotate, spr.Width / 2 * scale, id,d.CollisionFlag, d,scale);
+                    w = new Obstacle(spr, pos.Xy0 + centerOffset, spr.Width / 2 * scale, id,d.CollisionFlag, d,scale);
                 }
             }
 
@@ -107,10 +107,9 @@ namespace life_born
         public void SpawnWeed(ObstacleWeedData d)
         {
             UnifiedTextureInfo info = PlayManager.dicTextureWeed["weed0/weed0.png"];
-            ObstacleWeed d2 = new ObstacleWeed(info, d);
 
             //ここで入れるのは障害物格納リスト
-            m_obstacles.Add(d2);
+            m_obstacles.Add(new ObstacleWeed(info, d));
         }
 
         public void Clear()

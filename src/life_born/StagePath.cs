@@ -118,7 +118,7 @@ namespace life_born
 
 			for (int i = 1; i <= samples; i++)
 			{
-				float t = (float)i / (float)samples;
+				float t = (float)i / samples;
 				Vector2 curr = Interp(pts, t);
 
 				if (stripflag)

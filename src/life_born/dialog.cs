@@ -31,10 +31,10 @@ namespace life_born {
 		public MenuDialog( GameFrameworkApp fw, int zidx = 100)
 		{
 			m_bgspr = new Sprite( null, zidx);
-			m_bgspr.SetColor( new Rgba( 0, 0, 0, 255));
+			m_bgspr.SetColor( Defs.COLOR_BLACK);
 			m_bgspr.Position = Defs.SCREEN_SIZE / 2;
 			m_bgspr.Center = new Vector2( 0.5f);
-			m_bgspr.Size =new Vector2( 960, 272);
+			m_bgspr.Size =new Vector2( Defs.SCREEN_WIDTH, 272);
 			m_sprFont = fw.m_spriteFontSmall;
 			m_textColor = Defs.COLOR_WHITE;
 			Position = new Vector3( 480, 180, 100+1);

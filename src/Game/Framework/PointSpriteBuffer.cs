@@ -21,10 +21,10 @@ namespace Game.Framework
 
 			// パーティクル用ランダムデータ
 			System.Random rand = new System.Random();
-			int num = 200;
+			int vertexCount = 200;
 			// バーテックスバッファ生成
 		    vertexBuffer = new VertexBuffer(
-				num,			// 頂点数
+				vertexCount,			// 頂点数
 				VertexFormat.Float3,   // 頂点情報
 				VertexFormat.Float4,
 				VertexFormat.Float4,

@@ -217,8 +217,8 @@ public class QuadTree<T> where T : class {
 		}
 
 		uint Ret = (RB>>(Level*2));
-		uint x = ((m_iPow[m_uiLevel - Level]-1)/3);
-		Ret = Ret + x;
+		uint levelOffset = ((m_iPow[m_uiLevel - Level]-1)/3);
+		Ret = Ret + levelOffset;
 
 		if(Ret > m_dwCellNum) {
 			return uint.MaxValue;

@@ -227,8 +227,8 @@ namespace life_born
 
 		public void Reset()
 		{
-			foreach(KeyValuePair<AnimType, AnimPlayList> animType in m_playList) {
-				animType.Value.Reset();
+			foreach(KeyValuePair<AnimType, AnimPlayList> entry in m_playList) {
+				entry.Value.Reset();
 			}
 			m_currentType = AnimType.BASE;
 		}

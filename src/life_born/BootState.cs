@@ -118,8 +118,8 @@ namespace life_born {
 			} else if (loadStage == 1) {
 				// A true result is treated as completion; otherwise progress is recomputed from
 				// the shared count.
-				bool b = loader.FinishLoading(false);
-				if (!b) {
+				bool finished = loader.FinishLoading(false);
+				if (!finished) {
 					progress = (float)Framework.m_loadCount / (float)files.Count;
 				} else {
 					progress = 1.0f;

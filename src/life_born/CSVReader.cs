@@ -45,11 +45,11 @@ namespace life_born
 					string[] field = strLine.Split(','); 
 				
 					m_data.Add(new List<string>());
-					foreach( string buffer in field )
+					foreach( string cell in field )
 					{
-						if (!ContainsComment(buffer))
+						if (!ContainsComment(cell))
 						{
-							m_data[l].Add( buffer );
+							m_data[l].Add( cell );
 						} 
 					}	
 					

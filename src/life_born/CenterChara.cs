@@ -52,7 +52,7 @@ namespace life_born
 				var i = ObstacleBase.SearchSection(m_demoPath.Nodes, t);
 				var t0 = m_demoPath.Nodes[i+0].Ratio;
 				var t1 = m_demoPath.Nodes[i+1].Ratio;
-				Position.Xy = StagePath.InterpT(m_demoPath.vector2s, i, t, t0, t1);
+				Position.Xy = StagePath.InterpT(m_demoPath.controlPoints, i, t, t0, t1);
 				return;
 			}
 

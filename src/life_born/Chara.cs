@@ -111,12 +111,12 @@ namespace life_born
 		{
 			Rgba st_col = new Rgba( 114, 226, 114, 255 );
 			Rgba ed_col = new Rgba( 0, 85, 0, 80 );
-			Vector4 diff_col = st_col.ToVector4();
+			Vector4 st_vec = st_col.ToVector4();
 			// Step over HistNum divisions, so the last entry (i = 15) lies 15/16 of the way to the
 			// end colour and never fully reaches it.
-			Vector4 d_col = ( ed_col.ToVector4() - diff_col ) / HistNum;
+			Vector4 d_col = ( ed_col.ToVector4() - st_vec ) / HistNum;
 			for ( int i=0; i<HistNum; i++ ) {
-				Vector4 mix_c = diff_col + d_col * i;
+				Vector4 mix_c = st_vec + d_col * i;
 				m_trailColor[i] = new Rgba( mix_c );
 			}
 		}
@@ -494,14 +494,14 @@ namespace life_born
 			int cnt = 0;
 
 			foreach ( var chara in input ) {
-				float dir = Vector2.Distance( Position.Xy, chara.Position.Xy );
-				// dir > 0 skips this character and exact overlaps. Each push is the unit
+				float dist = Vector2.Distance( Position.Xy, chara.Position.Xy );
+				// dist > 0 skips this character and exact overlaps. Each push is the unit
 				// away-vector divided by the distance, so a neighbour at 20 contributes 0.05 and
 				// one at 50 only 0.02.
-				if ( dir > 0 && dir < _DESIRED_SEPARATION ) {
+				if ( dist > 0 && dist < _DESIRED_SEPARATION ) {
 					Vector2 diff = Position.Xy - chara.Position.Xy;
 					diff = diff.Normalize();
-					diff /= dir;
+					diff /= dist;
 
 					steer += diff;
 					cnt++;
@@ -538,8 +538,8 @@ namespace life_born
 			int cnt = 0;
 
 			foreach ( var chara in input ) {
-				float dir = Vector2.Distance( Position.Xy, chara.Position.Xy );
-				if ( dir > 0 && dir < _NEIGHBORDIST ) {
+				float dist = Vector2.Distance( Position.Xy, chara.Position.Xy );
+				if ( dist > 0 && dist < _NEIGHBORDIST ) {
 					sum += chara._vVelocity;
 					cnt++;
 				}
@@ -572,8 +572,8 @@ namespace life_born
 			int cnt = 0;
 
 			foreach ( var chara in input ) {
-				float dir = Vector2.Distance( Position.Xy, chara.Position.Xy );
-				if ( dir > 0 && dir < _NEIGHBORDIST ) {
+				float dist = Vector2.Distance( Position.Xy, chara.Position.Xy );
+				if ( dist > 0 && dist < _NEIGHBORDIST ) {
 					sum += chara.Position.Xy;
 					cnt++;
 				}

@@ -333,12 +333,12 @@ namespace life_born
 					// Both components come from fractal noise at diagonally shifted coordinates
 					// and differ only by offset: ofsx for the X component, ofsy for Y. Each value
 					// is doubled.
-					float r = Perlin.Fbm( new Vector2( x * scale + verticesTime + ofsx, y * scale + verticesTime + ofsx ), octave );
-					float theta = Perlin.Fbm( new Vector2( x * scale + verticesTime + ofsy, y * scale + verticesTime + ofsy ), octave );
+					float forceX = Perlin.Fbm( new Vector2( x * scale + verticesTime + ofsx, y * scale + verticesTime + ofsx ), octave );
+					float forceY = Perlin.Fbm( new Vector2( x * scale + verticesTime + ofsy, y * scale + verticesTime + ofsy ), octave );
 
 					forceMap[mapId][x, y] = new Vector2(
-						r * 2.0f,
-						theta * 2.0f
+						forceX * 2.0f,
+						forceY * 2.0f
 						);
 				}
 			}
@@ -386,7 +386,7 @@ namespace life_born
 		public void StartInvincible( float duration = _INVINCIBLE_DURATION )
 		{
 			// Applies only to characters active now; the leader and later spawns are not affected.
-			for ( int i = m_chara_list.Count, j = 0; j < i; j++ ) {
+			for ( int count = m_chara_list.Count, j = 0; j < count; j++ ) {
 				m_chara_list[j].StartInvicible( duration );
 			}
 		}

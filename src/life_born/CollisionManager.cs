@@ -123,15 +123,15 @@ namespace life_born
         /// <param name="gp"></param>
         private void setSuicideEffect(Vector2 tp, Vector2 gp)
         {
-            float diff = 100;
+            float radius = 100;
 
             uint tMorton = LQTreeChara.GetMortonNumber(
-                    tp.X - diff,
-                    tp.Y - diff,
-                    tp.X + diff,
-                    tp.Y + diff);
+                    tp.X - radius,
+                    tp.Y - radius,
+                    tp.X + radius,
+                    tp.Y + radius);
 
-            CollisionSphere sp = new CollisionSphere(gp, diff, true);
+            CollisionSphere sp = new CollisionSphere(gp, radius, true);
 
             List<CollisionBase> hitcolli_chara = new List<CollisionBase>();
 

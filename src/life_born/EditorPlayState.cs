@@ -115,11 +115,11 @@ namespace life_born {
         }
 
 
-        public void EditorAction( MenuButton b, bool touch_input ) {
+        public void EditorAction( MenuButton b, bool right_side ) {
             Manager.ChangeState( GameStateType.FIELD_EDIT, 0.6f );
         }
 
-        public void RestartAction( MenuButton b, bool touch_input ) {
+        public void RestartAction( MenuButton b, bool right_side ) {
             Manager.ChangeState( GameStateType.FIELD_EDIT_PLAY, 0.6f );
         }
     }

@@ -356,15 +356,15 @@ namespace life_born
             m_obstacleManager.m_edit_collisiion_disp = (m_state == StateType.COLLISION);
 
             //Uiタッチチェック
-            foreach (var obs in m_menuButtons)
+            foreach (var but in m_menuButtons)
             {
                 // A tap taken by any button ends the frame here, so the same tap never also edits
                 // the map.
-                if (obs.CheckSingleTap()) return;
+                if (but.CheckSingleTap()) return;
             }
-            foreach (var obs in m_obsButtons)
+            foreach (var but in m_obsButtons)
             {
-                if (obs.CheckSingleTap()) return;
+                if (but.CheckSingleTap()) return;
             }
 
 

@@ -80,10 +80,10 @@ namespace life_born {
 			string fname = "/Application/content/data/common_message" + m_lang;
 			fname += ".xml";
 
-			System.Xml.Serialization.XmlSerializer xmlold = new System.Xml.Serialization.XmlSerializer(typeof(List < MessageData >));
+			System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(List < MessageData >));
 			List<MessageData> table = null;
 			using ( System.IO.TextReader reader = new System.IO.StreamReader(fname) ) {
-				table = xmlold.Deserialize(reader) as  List<MessageData> ;
+				table = serializer.Deserialize(reader) as  List<MessageData> ;
 			}
 			MsgList = new Dictionary<MessageType, MessageData>();
 			foreach( var m in table){

@@ -59,9 +59,9 @@ namespace life_born
 
 			// Gives every StageObjType an empty spec, so lookups by type never miss before a file
 			// is loaded.
-			foreach (StageObjType obj in Enum.GetValues(typeof(StageObjType)))
+			foreach (StageObjType objType in Enum.GetValues(typeof(StageObjType)))
 			{
-				SpecDict.Add(obj, new ObjectSpecData());
+				SpecDict.Add(objType, new ObjectSpecData());
 			}
 		}
 
@@ -94,13 +94,13 @@ namespace life_born
 			}
 
 			// 足りない場合は補填するように
-			foreach (StageObjType obj in Enum.GetValues(typeof(StageObjType)))
+			foreach (StageObjType objType in Enum.GetValues(typeof(StageObjType)))
 			{
 				// Types missing from the file get empty specs; BaseTextureName still throws for
 				// them, since they have no BASE animation.
-				if (! SpecDict.ContainsKey(obj))
+				if (! SpecDict.ContainsKey(objType))
 				{
-					SpecDict.Add(obj, new ObjectSpecData());
+					SpecDict.Add(objType, new ObjectSpecData());
 				}
 			}
 
@@ -129,11 +129,11 @@ namespace life_born
 
 			using (MemoryStream readMS = new MemoryStream(b))
 			{
-				using (TextReader readed = new StreamReader(readMS))
+				using (TextReader reader = new StreamReader(readMS))
 				{
 					// The new object replaces the shared config, so Conf returns it from then on;
 					// if parsing fails, Deserialize throws and the previous config stays in place.
-					config = (GameConfig)xmlSerializer.Deserialize(readed);
+					config = (GameConfig)xmlSerializer.Deserialize(reader);
 					config.ConvertListToDictionary();
 				}
 			}

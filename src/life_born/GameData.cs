@@ -126,19 +126,19 @@ namespace life_born {
             using ( MD5 mHash = new MD5CryptoServiceProvider() ) {
                 // データを変換する
                 serializer.Serialize( tw, serializableObject );
-                var s_ = tw.ToString();
+                var xml = tw.ToString();
 
                 // もしも変換データに変化が無ければ終了
                 if ( ifChange ) {
-                    if ( s_ == dstr ) {
+                    if ( xml == dstr ) {
                         return false;
                     }
                 }
 
                 // データをハッシュ化する
-                d = System.Text.Encoding.UTF8.GetBytes( s_ );
+                d = System.Text.Encoding.UTF8.GetBytes( xml );
                 h = mHash.ComputeHash( d );
-                dstr = s_;
+                dstr = xml;
             }
 
             return true;
@@ -152,14 +152,14 @@ namespace life_born {
 
             var isMatch = false;
             using ( var mHash = new MD5CryptoServiceProvider() ) {
-                byte[] mHash2 = mHash.ComputeHash( d );
-                if ( mHash2.Length == h.Length ) {
+                byte[] computedHash = mHash.ComputeHash( d );
+                if ( computedHash.Length == h.Length ) {
                     var j = 0;
-                    for ( ; j < mHash2.Length; j++ ) {
-                        if ( mHash2[j] != h[j] ) break;
+                    for ( ; j < computedHash.Length; j++ ) {
+                        if ( computedHash[j] != h[j] ) break;
                     }
 
-                    if ( j == mHash2.Length ) {
+                    if ( j == computedHash.Length ) {
                         isMatch = true;
                     }
                 }

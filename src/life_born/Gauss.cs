@@ -178,20 +178,20 @@ namespace life_born
 				return;
 			}
 			
-			var b = new float[8];
-			var num = 0.0f;
-			for (int i = 0; i < b.Length; ++i) {
+			var weights = new float[8];
+			var weightTotal = 0.0f;
+			for (int i = 0; i < weights.Length; ++i) {
 				var a = 1.0f + 2.0f * i;
-				b[i] = FMath.Exp(-0.5f*a*a/dispersion);
-				num += 2.0f * b[i];
+				weights[i] = FMath.Exp(-0.5f*a*a/dispersion);
+				weightTotal += 2.0f * weights[i];
 			}
 			
-			for (int i = 0; i < b.Length; ++i) {
-				b[i] /= num;
-				b[i] *= power;
+			for (int i = 0; i < weights.Length; ++i) {
+				weights[i] /= weightTotal;
+				weights[i] *= power;
 			}
 			
-			shader.SetUniformValue(1, b);
+			shader.SetUniformValue(1, weights);
 		}
 		
 		public void SetWeight(float d, float p)

@@ -83,13 +83,13 @@ namespace life_born
 		{
 			float csq = one.Radius + this.Radius;
 			csq *= csq;
-			float len = Vector2.DistanceSquared(one.m_p, this.m_p);
-			return len <= csq;
+			float distSq = Vector2.DistanceSquared(one.m_p, this.m_p);
+			return distSq <= csq;
 		}
 
 		public override bool TestColliding( Vector2 p ) {
-			float len = Vector2.DistanceSquared( p, this.m_p );
-			return len <= this.m_radiusSq;
+			float distSq = Vector2.DistanceSquared( p, this.m_p );
+			return distSq <= this.m_radiusSq;
 		}
 
 		public void DebugDraw(Game.Framework.LineBuffer lb)

@@ -175,8 +175,8 @@ namespace life_born
 
 		protected bool UpdatePathPosition(float delta)
 		{
-			bool flag = (m_refPath != null);
-			if(flag)
+			bool hasPath = (m_refPath != null);
+			if(hasPath)
 			{
 				// Converts distance to a ratio, e.g. Speed 100 on a path of total length 400 adds
 				// 0.25 per unit of delta.
@@ -198,10 +198,10 @@ namespace life_born
 				
 				// The segment's two ratios let the interpolation rescale t to a position inside
 				// that segment.
-				Position.Xy = StagePath.InterpT(m_refPath.vector2s, sec_i, t, st0, st1);
+				Position.Xy = StagePath.InterpT(m_refPath.controlPoints, sec_i, t, st0, st1);
 			}
 
-			return flag;
+			return hasPath;
 		}
 	};
 
@@ -266,8 +266,8 @@ namespace life_born
 
 		public override void Update(float delta)
 		{
-			bool flag = UpdatePathPosition(delta);
-			if(flag) {
+			bool moved = UpdatePathPosition(delta);
+			if(moved) {
 				m_sphere.SetPos(Position.Xy);
 				if(checkDisturb()) {
 					PlayManager.playState.DisturbWater(Position.Xy, DebugInfo.DebObstacleDisturb, 64);
@@ -276,7 +276,7 @@ namespace life_born
 			
 			// Path movement sets the move flag that makes children recompute their positions, and
 			// the returned value widens Bound.max.
-			Bound.max = UpdateBase(delta, null, flag, Bound.max);
+			Bound.max = UpdateBase(delta, null, moved, Bound.max);
 		}
 
 		public override float UpdateBase(float delta, ObstacleBase parent, bool mvflag, float bound_max)

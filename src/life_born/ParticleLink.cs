@@ -56,8 +56,8 @@ namespace life_born {
 	[Conditional("DEBUG")]
 	public void DebugDraw(LineBuffer lb) {
 		    for(int i=0; i<ParticleNum; i++) {
-		      int bni = particle[i].next_no;
-		     	if(bni>=0) lb.Add(new LineB(particle[i].pos, particle[bni].pos));
+		      int nni = particle[i].next_no;
+		     	if(nni>=0) lb.Add(new LineB(particle[i].pos, particle[nni].pos));
 		    }
 	}
 	
@@ -123,16 +123,16 @@ namespace life_born {
 	  }
 	
 	  private void calculateConstraint(int startNo, int direction,Vector2 const_pos) {
-	    	float i, diff;
+	    	float dist, diff;
 	    	int cni=startNo;
 	    	int nni = particle[cni].next_no;
 	 
 		    while(nni>=0) {
 		      Vector2 vec = particle[nni].pos - particle[cni].pos;
-		      i = vec.Length();
-		      diff = particle[cni].next_distance - i;
+		      dist = vec.Length();
+		      diff = particle[cni].next_distance - dist;
 		
-		      vec *= (0.5f * diff / i);
+		      vec *= (0.5f * diff / dist);
 		
 		      particle[cni].pos -= vec;
 		      particle[nni].pos += vec;

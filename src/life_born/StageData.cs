@@ -246,7 +246,7 @@ namespace life_born {
         public int InstanceID;
 
         [XmlIgnore]
-        public Vector2[] vector2s;
+        public Vector2[] controlPoints;
         [XmlIgnore]
         public float TotalLength;
         [XmlIgnore]
@@ -264,7 +264,7 @@ namespace life_born {
         public void GenerateControlPoint() {
             Vector2[] positions = Nodes.Select( n => new Vector2( n.PositionX, n.PositionY ) ).ToArray();
 
-            vector2s = StagePath.PathControlPointGenerator( positions );
+            controlPoints = StagePath.PathControlPointGenerator( positions );
 
             TotalLength = 0;
             int i;

@@ -108,7 +108,7 @@ namespace life_born
 		// パスを表示する関数
 		public static void DrawPath(Path path, Rgba color, LineBuffer lb)
 		{
-			Vector2[] pts = path.vector2s;
+			Vector2[] pts = path.controlPoints;
 
 			// pts must already be padded in the way PathControlPointGenerator pads it.
 			Vector2 prev = Interp(pts, 0);

@@ -74,11 +74,11 @@ namespace Game.Framework
 
 			// Tilt (Motion Sensor) - Mouse Move Simulation
 			{
-				float tempRate = DebugInfo.DebTiltRate;
+				float side_tilt_rate = DebugInfo.DebTiltRate;
 				float front_tilt_rate = DebugInfo.DebTiltRate;
 
 				if( FMath.Abs(motionData.Acceleration.X) > DEAD_ZONE )
-					tiltX = motionData.Acceleration.X * tempRate;
+					tiltX = motionData.Acceleration.X * side_tilt_rate;
 				else
 					tiltX = 0.0f;
 

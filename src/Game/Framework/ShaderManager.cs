@@ -38,13 +38,13 @@ namespace Game.Framework {
 		}
 
 		public static bool Remove(string name) {
-			bool b = false;
+			bool removed = false;
 			ShaderProgram shader;
 			if (dict.TryGetValue(name, out shader)) {
 				shader.Dispose();
-				b = dict.Remove(name);
+				removed = dict.Remove(name);
 			}
-			return b;
+			return removed;
 		}
 
 		public static void Clear() {

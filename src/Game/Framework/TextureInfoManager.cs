@@ -37,12 +37,12 @@ namespace Game.Framework {
 		}
 
 		public static bool Remove(string key) {
-			bool b = false;
+			bool removed = false;
 			Dictionary<string, UnifiedTextureInfo> infos = GetTextureInfo(key);
 			if (infos != null) {
-				b = dict.Remove(key);
+				removed = dict.Remove(key);
 			}
-			return b;
+			return removed;
 		}
 
 		public static void Clear() {

@@ -49,13 +49,13 @@ namespace Game.Framework {
 		}
 
 		public static bool Remove(string key) {
-			bool b = false;
+			bool removed = false;
 			Texture2D tex = GetTexture(key);
 			if (tex != null) {
 				tex.Dispose();
-				b = dict.Remove(key);
+				removed = dict.Remove(key);
 			}
-			return b;
+			return removed;
 		}
 
 		/// <summary>

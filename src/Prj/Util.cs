@@ -75,8 +75,8 @@ namespace Prj
 			
 			float cos = (float)Math.Cos(rotation);
 			float sin = (float)Math.Sin(rotation);
-			rotateVec.X = (float)((vec.X * cos) + (vec.Y * sin));
-			rotateVec.Y = (float)((vec.Y * cos) - (vec.X * sin));
+			rotateVec.X = (vec.X * cos) + (vec.Y * sin);
+			rotateVec.Y = (vec.Y * cos) - (vec.X * sin);
 			return rotateVec;
 		}
 		

@@ -170,8 +170,8 @@ namespace life_born
 			Game.Framework.TextureManager.Load("/Application/content/texture/menu.png", "menu");
 			Game.Framework.TextureInfoManager.SetTextureInfo(Game.Framework.UnifiedTexture.GetDictionaryTextureInfo("/Application/content/texture/menu.xml"), "menu");
 
-			var s = Game.Framework.ShaderManager.GetShader("Sprite");
-			var k = Game.Framework.ShaderManager.GetShader("SpriteIR");
+			Game.Framework.ShaderManager.GetShader("Sprite");
+			Game.Framework.ShaderManager.GetShader("SpriteIR");
 
 			m_menuMat = new Game.Framework.SpriteMaterial(Game.Framework.TextureManager.GetTexture("menu"));
 			CommonMessageData.LoadData ();

@@ -120,7 +120,7 @@ namespace life_born {
 				// the shared count.
 				bool finished = loader.FinishLoading(false);
 				if (!finished) {
-					progress = (float)Framework.m_loadCount / (float)files.Count;
+					progress = (float)Framework.m_loadCount / files.Count;
 				} else {
 					progress = 1.0f;
 					finishTime = Framework.stopwatch.ElapsedMilliseconds;

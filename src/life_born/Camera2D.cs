@@ -212,8 +212,8 @@ namespace life_born
 			cam_xyz.Y = FMath.Round(cam_xyz.Y);
 			var scr_xyz = new Vector3(ScreenPosition, 0.0f);
 			
-			var zm = (float)(frameBuffer.Rectangle.Width)/(float)(m_width);
-			var zm_y = (float)(frameBuffer.Rectangle.Height)/(float)(m_height);
+			var zm = (float)(frameBuffer.Rectangle.Width)/m_width;
+			var zm_y = (float)(frameBuffer.Rectangle.Height)/m_height;
 			return 
 				Matrix4.Scale(zm, zm_y, 1.0f) *
 				Matrix4.Translation(-cam_xyz) *

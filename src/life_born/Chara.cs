@@ -510,7 +510,7 @@ namespace life_born
 
 
 			if ( cnt > 0 ) {
-				steer /= ( float )cnt;
+				steer /= cnt;
 			}
 			// The averaged push becomes a desired full-speed velocity minus the current velocity,
 			// with the result's magnitude capped at _MAX_FORCE.
@@ -546,7 +546,7 @@ namespace life_born
 			}
 
 			if ( cnt > 0 ) {
-				sum /= ( float )cnt;
+				sum /= cnt;
 			}
 			if ( sum.Length() > 0 ) {
 				sum = sum.Normalize();
@@ -582,7 +582,7 @@ namespace life_born
 			// Average position of neighbours within _NEIGHBORDIST, which becomes the steering
 			// target.
 			if ( cnt > 0 ) {
-				sum /= ( float )cnt;
+				sum /= cnt;
 				return Steer( ref sum, false );
 			}
 

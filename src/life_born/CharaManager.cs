@@ -87,8 +87,7 @@ namespace life_born
 				m_charaPool			= new Pool<Chara>( 512, ( p ) =>
 				{
 					SpriteB spr = new SpriteB( chti );
-					Chara c = new Chara( spr, Vector3.Zero, spr.Width / 2f, true );
-					return c;
+					return new Chara( spr, Vector3.Zero, spr.Width / 2f, true );
 				} );
 			}
 

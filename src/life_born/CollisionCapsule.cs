@@ -31,8 +31,7 @@ namespace life_born {
 		public AABB1 GetAABB1() {
 			float min=(FMath.Min(m_a.X, m_b.X)-m_radius);
 			float max=(FMath.Max(m_a.X, m_b.X)+m_radius);
-			AABB1 ret = new AABB1(min, max);
-			return ret;
+			return new AABB1(min, max);
 		}
 			
 		//デバグ用描画

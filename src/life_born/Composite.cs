@@ -124,9 +124,7 @@ namespace life_born
 		
 		static ShaderProgram CreateShader()
 		{
-			var r = new ShaderProgram("/Application/shaders/Composite.cgx");
-			
-			return r;
+			return new ShaderProgram("/Application/shaders/Composite.cgx");
 		}
 		
 		/// <summary>

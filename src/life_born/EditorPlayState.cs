@@ -94,8 +94,7 @@ namespace life_born {
 
             //メニューボタンのタッチ判定
             foreach ( MenuButton mb in m_menuButtons ) {
-                bool result = mb.CheckSingleTap();
-                if ( result ) {
+                if ( mb.CheckSingleTap() ) {
                     break;
                 }
             }
@@ -110,8 +109,7 @@ namespace life_born {
         }
 
         public override bool LoadEditLevel( GameStateType prevState ) {
-            bool result = m_stageManager.LoadLevelXml( "/Documents/" + EditorState.TMP_STAGE_FNAME );
-            return result;
+            return m_stageManager.LoadLevelXml( "/Documents/" + EditorState.TMP_STAGE_FNAME );
         }
 
 

@@ -74,11 +74,11 @@ namespace life_born
 			
 			// setup blur shader
 			shaderBlurH = CreateShaderH();
-			shaderBlurH.SetUniformValue(0, (float)src_width);
+			shaderBlurH.SetUniformValue(0, src_width);
 			updateWeight(weightDispersion, weightPower, shaderBlurH);
 			// The offset is 16 over the source width in texture units, for example 16/960 = 1/60
 			// for a 960-wide source; the vertical pass uses the height in the same way.
-			var vs = new float[] { 16.0f/(float)src_width, 0.0f};
+			var vs = new float[] { 16.0f/src_width, 0.0f};
 			shaderBlurH.SetUniformValue(2, vs);
 			
 			graphics = gc;
@@ -92,9 +92,9 @@ namespace life_born
 		  	
 			// setup blur shader
 			shaderBlurV = CreateShaderV();
-			shaderBlurV.SetUniformValue(0, (float)src_height);
+			shaderBlurV.SetUniformValue(0, src_height);
 			updateWeight(weightDispersion, weightPower, shaderBlurV);
-		    var vt = new float[] { 0.0f, 16.0f/(float)src_height};
+		    var vt = new float[] { 0.0f, 16.0f/src_height};
 			shaderBlurV.SetUniformValue(2, vt);
 			
 			// create rendertextures

@@ -172,7 +172,7 @@ namespace life_born
 				m_endTimer += delta;
 				if(m_endTimer >= 2) {
 					CharaCount = PlayManager.charaManager.CharaCount;
-					Score = (float)CharaCount/(float)m_charaAimingCount;
+					Score = (float)CharaCount/m_charaAimingCount;
 					
 					// データを記録
 					GameDataFile.Data.RegistScoreData(StageNumber, CharaCount, PearlCount);

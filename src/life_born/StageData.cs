@@ -38,8 +38,7 @@ namespace life_born {
                 return null;
 
             // カスタム属性の値を取得
-            ObjAttribute setumei = (ObjAttribute)attributes[0];
-            return setumei;
+            return (ObjAttribute)attributes[0];
         }
 
         public static bool CheckAttribute(this StageObjType e) {
@@ -190,8 +189,8 @@ namespace life_born {
         public Vector2 Position {
             get {
                 return new Vector2(
-                    (float)PositionX,
-                    (float)PositionY
+                    PositionX,
+                    PositionY
                     );
             }
         }

@@ -264,8 +264,7 @@ namespace life_born
             if (IsMovingCamera )
             {
                 //カメラ移動
-                Vector2 speed = new Vector2(m_cameraSpeed * delta, 0);
-                m_camera.Position += speed;
+                m_camera.Position += new Vector2(m_cameraSpeed * delta, 0);
             }
             if (m_goal != null)
             {

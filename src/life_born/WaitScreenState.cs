@@ -69,7 +69,7 @@ namespace life_born {
                 // ロード工程0 (リソースのロード)
                 bool complete = loader.FinishLoading(false);
                 if ( !complete ) {
-                    progress = (float)Framework.m_loadCount / (float)fcount;
+                    progress = (float)Framework.m_loadCount / fcount;
                     // まだ終わってない
                     return;
                 }

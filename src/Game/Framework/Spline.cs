@@ -23,8 +23,7 @@ namespace Game.Framework
 			{
 				var dt = t1 - t0;
 				var u = ( t - t0 ) / dt;
-				var result = CalcFloatU( u, p0, p1, v0 * dt, v1 * dt );
-				return result;
+				return CalcFloatU( u, p0, p1, v0 * dt, v1 * dt );
 			}
 			return p0;
 		}

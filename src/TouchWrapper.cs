@@ -18,8 +18,8 @@ public class TouchWrapper : ITouch {
 		//	APIから取得できる、0~1正規化済のデータから、
 		//	0~960や0~544へ変換します。
 		Vector2 result;
-		result.X = (int)((this.cloneList[ in_index ].X + 0.5f)*960.0f);
-		result.Y = (int)((this.cloneList[ in_index ].Y + 0.5f)*544.0f);
+		result.X = (int)((this.cloneList[ in_index ].X + 0.5f)*Prj.Defs.SCREEN_WIDTH);
+		result.Y = (int)((this.cloneList[ in_index ].Y + 0.5f)*Prj.Defs.SCREEN_HEIGHT);
 		return result;
 	}
 	public Vector2 getPosition(){

@@ -261,8 +261,7 @@ namespace life_born
 			m_errorState = new ErrorDispState(this);
 
 			m_sound = new Game.Framework.SoundManager(false, false);
-			// Matches Defs.SCREEN_WIDTH and SCREEN_HEIGHT.
-			m_camera = new Camera2D(960, 544);
+			m_camera = new Camera2D(Defs.SCREEN_WIDTH, Defs.SCREEN_HEIGHT);
 			m_gameSequence = new GameSequence();
 
 			// スレッド処理の準備

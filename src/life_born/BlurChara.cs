@@ -124,7 +124,7 @@ namespace life_born
 			graphics.SetShaderProgram(shaderBlur);
 			graphics.SetVertexBuffer (0, vertexBuffer);
 			graphics.SetTexture (0, source);
-			graphics.DrawArrays( DrawMode.TriangleStrip, 0, 4 );
+			graphics.DrawArrays( DrawMode.TriangleStrip, 0, indexSize );
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace life_born {
 			// throws; the sprite steps through 4 frames every 0.16 s.
 			m_loadingSpr = new AnimationSprite(menu_texture["menu/loading0.png"], Framework.m_menuMat, 1, "menu/loading", 0.16f,4);
 			// A 64-pixel-tall sprite lands at Y 470, leaving 10 pixels between its bottom and 544.
-			m_loadingSpr.Position.Y = 544.0f - m_loadingSpr.Size.Y - 10.0f;
+			m_loadingSpr.Position.Y = Prj.Defs.SCREEN_HEIGHT - m_loadingSpr.Size.Y - 10.0f;
 		}
 		public override void OnExit(GameStateType nextState) {
 			m_loadingSpr = null;

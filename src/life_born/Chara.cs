@@ -223,8 +223,8 @@ namespace life_born
 			// the camera's visible area.
 			if ( Position.Y < 0 ) {
 				Position.Y = 0f;
-			} else if ( Position.Y > 544 ) {
-				Position.Y = 544f;
+			} else if ( Position.Y > Prj.Defs.SCREEN_HEIGHT ) {
+				Position.Y = Prj.Defs.SCREEN_HEIGHT;
 			}
 			if ( Position.X < camera.VisibleArea.X ) {
 				Position.X = camera.VisibleArea.X;

@@ -78,13 +78,13 @@ namespace life_born
 
 		public CharaManager( Dictionary<string, UnifiedTextureInfo> dict )
 		{
-			m_chara_list		= new List<Chara>( 512 );
+			m_chara_list		= new List<Chara>( Prj.Defs.CHARA_LIST_INIT_NUM );
 
 			{
 				UnifiedTextureInfo chti = dict["base/player00.png"];
 				// Builds 512 characters up front, each with a collision radius of half its sprite
 				// width. When all of them are in use, SpawnChara returns null.
-				m_charaPool			= new Pool<Chara>( 512, ( p ) =>
+				m_charaPool			= new Pool<Chara>( Prj.Defs.CHARA_NUM_MAX, ( p ) =>
 				{
 					SpriteB spr = new SpriteB( chti );
 					return new Chara( spr, Vector3.Zero, spr.Width / 2f, true );

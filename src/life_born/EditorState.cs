@@ -431,8 +431,8 @@ namespace life_born
             const float rectH = 40.0f;
             // 960/40 + 2 = 26 vertical lines and (int)(544/40) + 2 = 15 horizontal lines. The two
             // extra lines cover the partial cells left over after snapping.
-            const int numW = (int)(960 / rectW) + 2;
-            const int numH = (int)(544 / rectH) + 2;
+            const int numW = (int)(Prj.Defs.SCREEN_WIDTH / rectW) + 2;
+            const int numH = (int)(Prj.Defs.SCREEN_HEIGHT / rectH) + 2;
 
             Sce.PlayStation.Core.Rectangle area = cam.VisibleArea;
 
@@ -451,7 +451,7 @@ namespace life_born
                 float posx = left + i * rectW;
 
                 Vector2 p0 = new Vector2(posx, area.Y);
-                Vector2 p1 = new Vector2(posx, area.Y + 544.0f);
+                Vector2 p1 = new Vector2(posx, area.Y + Prj.Defs.SCREEN_HEIGHT);
 
                 Rgba c = line_col_1;
                 // Lines left of x = 0 are drawn in the dark colour.
@@ -467,7 +467,7 @@ namespace life_born
                 float posy = bottom + i * rectH;
 
                 Vector2 p0 = new Vector2(area.X, posy);
-                Vector2 p1 = new Vector2(area.X + 960.0f, posy);
+                Vector2 p1 = new Vector2(area.X + Prj.Defs.SCREEN_WIDTH, posy);
 
                 Rgba c = line_col_1;
                 // Horizontal lines inside 0 < y < 544 stay light; the rest, including y = 0 and y

@@ -123,8 +123,8 @@ namespace life_born
 		[Conditional("DEBUG")]
 		public void DebugDrawBound(LineBuffer lb)
 		{
-			lb.Add(new LineB(new Vector2(Bound.min, 0), new Vector2(Bound.min , 544.0f)));
-			lb.Add(new LineB(new Vector2(Bound.max, 0), new Vector2(Bound.max , 544.0f)));
+			lb.Add(new LineB(new Vector2(Bound.min, 0), new Vector2(Bound.min , Prj.Defs.SCREEN_HEIGHT)));
+			lb.Add(new LineB(new Vector2(Bound.max, 0), new Vector2(Bound.max , Prj.Defs.SCREEN_HEIGHT)));
 		}
 
 		public virtual void RegistSpace(QuadTree<CollisionBase> tree, Vector2 screen_offset) {}

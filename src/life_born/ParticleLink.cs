@@ -49,7 +49,7 @@ namespace life_born {
 		}
 	
 	  	public void Update(float delta, Vector2 const_position, Matrix4 mat) {
-	    	update(delta, 5, const_position, mat);
+	    	update(delta, NumIterations, const_position, mat);
 	 	}
 	
 	//デバグ用描画

@@ -452,8 +452,8 @@ namespace life_born
 		
 		private void initRender()
 		{
-			int max_obstaclesprite = 512;
-			int max_obstacletrail = 2048;
+			int max_obstaclesprite = Prj.Defs.OBSTACLE_SPR_NUM_MAX;
+			int max_obstacletrail = Prj.Defs.OBSTACLE_TRAIL_POLY_NUM_MAX;
 			
 			m_charaSprite = new SpriteBuffer(graphics, graphics.Screen, 513);
 			m_obstacleSprite= new SpriteBuffer(graphics, graphics.Screen, max_obstaclesprite);
@@ -485,7 +485,7 @@ namespace life_born
 			}
 			
 			m_infoBgSpr = new Sprite(textureInfo["menu/info_bg.png"], mat, 0);
-			m_infoBgSpr.Position.X = 960;
+			m_infoBgSpr.Position.X = Prj.Defs.SCREEN_WIDTH;
 			m_infoBgSpr.Center.X = 1.0f;
 			
 			m_pauseButton = new MenuButton(new Sprite(textureInfo["menu/pause_icon.png"], mat, 0), -1, new Vector3(896, 0, 1));
@@ -496,7 +496,7 @@ namespace life_born
 			m_blurFrameBuffer = new FrameBuffer();
 			m_blurRenderTexture = new Texture2D(BlurOffscreenWidth,BlurOffscreenHeight,false,PixelFormat.Rgba,PixelBufferOption.Renderable);
 			m_blurFrameBuffer.SetColorTarget(m_blurRenderTexture, 0);
-			m_gauss = new Gauss(graphics,960,544);
+			m_gauss = new Gauss(graphics,BlurOffscreenWidth,BlurOffscreenHeight);
 			
 			m_pointParticle = new PointParticle(graphics, graphics.Screen);
 			

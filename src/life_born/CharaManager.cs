@@ -267,7 +267,7 @@ namespace life_born
 			for ( int i=0; i<num; ++i ) {
 				// Evenly spaced directions converted to radians; for 12 characters that is one
 				// every 30 degrees.
-				float rot = 360f / num * i * 0.017453292f;
+				float rot = FMath.Radians(360f / num * i);
 				Vector2 d = Prj.Util.RotateAround( new Vector2( 1.0f, 0 ), rot );
 				Chara chr = SpawnChara( pos );
 				if ( chr != null ) {

@@ -7,7 +7,6 @@ namespace life_born
 	using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 	using System.Diagnostics;
 	using Game.Framework;
-	using Prj;
 
 	/// <summary>
 	/// 中央キャラ
@@ -60,7 +59,7 @@ namespace life_born
 			Position.Y += InputManager.Instance.tiltY * speedRate.Y * delta;
 			
 			var y0 = DebugInfo.DebCenterCharaOfsY;
-			var y1 = Defs.SCREEN_HEIGHT-DebugInfo.DebCenterCharaOfsY;
+			var y1 = Prj.Defs.SCREEN_HEIGHT-DebugInfo.DebCenterCharaOfsY;
 			
 			// 上下移動範囲
 			if(Position.Y<y0) {

@@ -27,8 +27,9 @@ namespace life_born
 
 		protected		int			disturb_counter;	// 水面画像処理間隔カウンター
 		/// <summary>
-		/// Shared by all instances and wrapped with &amp; DISTURB_INTERVAL, so successive objects start their
-		/// counters at 0, 1, …, 7, 0 and their periodic effects land on different frames.
+		/// Shared by all instances and wrapped with &amp; DISTURB_INTERVAL, so successive objects
+		/// start their counters at 0, 1, …, 7, 0 and their periodic effects land on different
+		/// frames.
 		/// </summary>
 		private	static	int			disturb_base;		// 初期カウンター値作成用
 

@@ -4,7 +4,6 @@ using Sce.PlayStation.Core;
 namespace life_born
 {
     using Game.Framework;
-    using Prj;
 
     public class GoalObject : Collidable
     {
@@ -120,7 +119,7 @@ namespace life_born
             lb.Add(
             new LineB(
                 new Vector2(Position.X, 0),
-                new Vector2(Position.X, Defs.SCREEN_HEIGHT),
+                new Vector2(Position.X, Prj.Defs.SCREEN_HEIGHT),
                 new Rgba(0, 0, 0, 255)));
         }
 
